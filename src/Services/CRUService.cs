@@ -1,0 +1,174 @@
+using Melrinix.X.Common.Core.DTOs.Requests;
+using Melrinix.X.Common.Core.DTOs.Responses;
+using Melrinix.X.Common.Core.Entities;
+using Melrinix.X.Common.Core.Repositories;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Melrinix.X.Common.Core.Services
+{
+    /// <summary>
+    /// Adds update operations on top of the read operations of CRService; all storage goes through
+    /// the repository passed in.
+    /// </summary>
+    public class CRUService<TEntity, TEntityId>(ICRURepository<TEntity, TEntityId> repo) : CRService<TEntity, TEntityId>(repo), ICRUService<TEntity, TEntityId> where TEntity : IEntity<TEntityId>
+    {
+        public virtual Task UpdateAsync(TEntity t, CancellationToken cancellationToken = default)
+        {
+            ArgumentNullException.ThrowIfNull(t);
+
+            return Repo.UpdateAsync(t, cancellationToken);
+        }
+
+        public async virtual Task<TResponse> UpdateAsync<TResponse, TRequest>(TRequest r, CancellationToken cancellationToken = default) where TResponse : BaseResponse<TEntity, TEntityId>, new()
+                                                                                                                                          where TRequest : UpdateRequest<TEntity, TEntityId>
+        {
+            if (r is IValidatable re)
+            {
+                await ValidateAsync(re, cancellationToken).ConfigureAwait(false);
+            }
+
+            // A null result means no record has this id; the caller then gets null instead of an
+            // exception.
+            var x = await FindAsync(x => x.Id!.Equals(r.Id), cancellationToken);
+
+            if (x is null)
+            {
+                return default!;
+            }
+
+            r.Update(x);
+
+            // Persist before building the response, so the response reflects the stored state.
+            await UpdateAsync(x, cancellationToken);
+
+            var response = new TResponse();
+
+            response.Set(x);
+
+            await FillAdditionalDetailsAsync(response, cancellationToken);
+
+            return response;
+        }
+
+        public virtual Task UpdateRangeAsync(IEnumerable<TEntity> ts, CancellationToken cancellationToken = default)
+        {
+            var arr = ts as TEntity[] ?? [.. ts];
+            // An empty sequence or one holding a null element is rejected with the same
+            // ArgumentNullException.
+            if (arr is null || !arr.Any() || arr.Any(t => t is null))
+            {
+                throw new ArgumentNullException(nameof(ts));
+            }
+
+            return Repo.UpdateRangeAsync(arr, cancellationToken);
+        }
+
+        public async virtual Task<TResponse[]> UpdateRangeAsync<TResponse, TRequest>(IEnumerable<TRequest> r, CancellationToken cancellationToken = default) where TResponse : BaseResponse<TEntity, TEntityId>, new()
+                                                                                                                                              where TRequest : UpdateRequest<TEntity, TEntityId>
+        {
+            // An empty request list returns an empty array without validating or querying.
+            if (!r.Any())
+            {
+                return [];
+            }
+
+            // The check uses the static TRequest type, so the requests are validated only when
+            // TRequest itself implements IValidatable.
+            if (typeof(IValidatable).IsAssignableFrom(typeof(TRequest)))
+            {
+                var re = r.Cast<IValidatable>();
+
+                await ValidateAsync(re, cancellationToken);
+            }
+
+            var ids = r.Select(x => x.Id);
+
+            // The page size equals the request count, so with duplicate ids fewer distinct records
+            // come back, and every requested id shares the one page.
+            var rr = await GetFilteredAsync(x => ids.Contains(x.Id), 0, r.Count(), cancellationToken);
+
+            // Keys come from the stored records, so each record appears once even if several
+            // requests name it; those requests are applied in order to the same instance.
+            var dic = rr.ToDictionary(x => x.Id);
+
+            foreach (var rx in r)
+            {
+
+                // Throws KeyNotFoundException when a requested id has no stored record; unlike the
+                // single-item overload, missing records are not skipped.
+                rx.Update(dic[rx.Id]);
+            }
+
+            var list = new List<TResponse>();
+
+            // Responses follow dictionary order, not request order, and hold one entry per
+            // distinct record.
+            foreach (var item in dic)
+            {
+                var response = new TResponse();
+
+                response.Set(item.Value);
+
+                list.Add(response);
+            }
+
+            await FillAdditionalDetailsAsync(list, cancellationToken);
+
+            return list.ToArray();
+        }
+
+        public async virtual Task<TEntity> UpdateAsync<TRequest>(TRequest r, CancellationToken cancellationToken = default) where TRequest : UpdateRequest<TEntity, TEntityId>
+        {
+            if (r is IValidatable re)
+            {
+                await ValidateAsync(re, cancellationToken).ConfigureAwait(false);
+            }
+
+            var x = await FindAsync(x => x.Id!.Equals(r.Id), cancellationToken);
+
+            if (x is null)
+            {
+                return default!;
+            }
+
+            r.Update(x);
+
+            await UpdateAsync(x, cancellationToken);
+
+            return x;
+        }
+
+        public async virtual Task<TEntity[]> UpdateRangeAsync<TRequest>(IEnumerable<TRequest> r, CancellationToken cancellationToken = default) where TRequest : UpdateRequest<TEntity, TEntityId>
+        {
+            if (!r.Any())
+            {
+                return [];
+            }
+
+            if (typeof(IValidatable).IsAssignableFrom(typeof(TRequest)))
+            {
+                var re = r.Cast<IValidatable>();
+
+                await ValidateAsync(re, cancellationToken);
+            }
+
+            var ids = r.Select(x => x.Id);
+
+            var rr = await GetFilteredAsync(x => ids.Contains(x.Id), 0, r.Count(), cancellationToken);
+
+            var dic = rr.ToDictionary(x => x.Id);
+
+            foreach (var rx in r)
+            {
+
+                rx.Update(dic[rx.Id]);
+            }
+
+            return dic.Values.ToArray();
+        }
+    }
+}
