@@ -8,7 +8,7 @@ namespace Melrinix.X.Common.Core.Repositories;
 /// Repository for read and create. It redeclares SaveChanges alongside the ones it inherits.
 /// </summary>
 public interface ICRRepository<T, U, Q> :
-    IRRepository<T, U, Q>, ICRepository<T, U> where Q : BaseQuery<T, U> where T : IEntity<U>
+    IRRepository<T, U, Q>, ICRepository<T, U> where Q : GetQuery<T, U> where T : IEntity<U>
 {
     int SaveChanges();
 

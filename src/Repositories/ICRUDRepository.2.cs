@@ -8,7 +8,7 @@ namespace Melrinix.X.Common.Core.Repositories;
 /// Full repository. Its entities must implement IDeletableEntity, and it redeclares SaveChanges.
 /// </summary>
 public interface ICRUDRepository<T, U, Q> :
-    ICRURepository<T, U, Q>, ICRepository<T, U>, IURepository<T, U>, IDRepository<T, U> where Q : BaseQuery<T, U>
+    ICRURepository<T, U, Q>, ICRepository<T, U>, IURepository<T, U>, IDRepository<T, U> where Q : GetQuery<T, U>
     where T : IDeletableEntity<U>
 {
     int SaveChanges();

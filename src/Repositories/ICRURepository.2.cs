@@ -9,7 +9,7 @@ namespace Melrinix.X.Common.Core.Repositories;
 /// </summary>
 public interface ICRURepository<T, U, Q> :
     ICRRepository<T, U, Q>, IRRepository<T, U, Q>, ICRepository<T, U>, IURepository<T, U>
-    where Q : BaseQuery<T, U>
+    where Q : GetQuery<T, U>
     where T : IEntity<U>
 {
     int SaveChanges();

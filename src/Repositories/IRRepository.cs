@@ -12,11 +12,11 @@ namespace Melrinix.X.Common.Core.Repositories
     /// </summary>
     public interface IRRepository<TEntity, TEntityId, TQuery>
         where TEntity : IEntity<TEntityId>
-        where TQuery : BaseQuery<TEntity, TEntityId>
+        where TQuery : GetQuery<TEntity, TEntityId>
     {
         /// <summary>
         /// Takes all filter, paging and sort settings as one query object instead of separate
-        /// arguments. TQuery must derive from BaseQuery for the same entity and key types, so a
+        /// arguments. TQuery must derive from GetQuery for the same entity and key types, so a
         /// query built for another entity cannot be passed.
         /// </summary>
         IEnumerable<TEntity> Get(TQuery query);
@@ -210,5 +210,47 @@ namespace Melrinix.X.Common.Core.Repositories
         /// Asynchronous form of Count. The same int range applies.
         /// </summary>
         Task<int> CountAsync(Expression<Func<TEntity, bool>> predicate);
+    }
+
+    /// <summary>
+    /// Read-only repository of the current version: every read takes a cancellation token, lists
+    /// come back as arrays, and query objects are GetQuery instances for the same entity.
+    /// </summary>
+    public interface IRRepository<TEntity, TEntityId>
+        where TEntity : IEntity<TEntityId>
+    {
+        Task<TEntity> FindAsync(TEntityId id, CancellationToken cancellationToken = default);
+        Task<TEntity?> FindAsync(Expression<Func<TEntity, bool>> predicate, CancellationToken cancellationToken = default);
+        Task<TEntity?> FirstOrDefaultAsync(Expression<Func<TEntity, bool>> predicate, CancellationToken cancellationToken = default);
+        Task<V?> GetFieldsAsync<V>(Expression<Func<TEntity, V>> selector, Expression<Func<TEntity, bool>> predicate, CancellationToken cancellationToken = default);
+
+        Task<TEntity[]> GetAsync(int offset, int limit = 25, CancellationToken cancellationToken = default);
+        Task<TEntity[]> GetFilteredAsync(Expression<Func<TEntity, bool>> predicate, int offset, int limit = 25, CancellationToken cancellationToken = default);
+        Task<TEntity[]> GetOrderedAsync(Expression<Func<TEntity, object>> orderBy, int offset, int limit = 25, CancellationToken cancellationToken = default);
+        Task<TEntity[]> GetOrderedDescendinglyAsync(Expression<Func<TEntity, object>> orderBy, int offset, int limit = 25, CancellationToken cancellationToken = default);
+        Task<TEntity[]> GetFilteredAndOrderedAsync(Expression<Func<TEntity, bool>> predicate, Expression<Func<TEntity, object>> orderBy, int offset, int limit = 25, CancellationToken cancellationToken = default);
+        Task<TEntity[]> GetFilteredAndOrderedDescendinglyAsync(Expression<Func<TEntity, bool>> predicate, Expression<Func<TEntity, object>> orderBy, int offset, int limit = 25, CancellationToken cancellationToken = default);
+
+        Task<V[]> GetFieldsAsync<V>(Expression<Func<TEntity, V>> selector, int offset, int limit = 25, CancellationToken cancellationToken = default);
+        Task<V[]> GetFieldsFilteredAsync<V>(Expression<Func<TEntity, V>> selector, Expression<Func<TEntity, bool>> predicate, int offset, int limit = 25, CancellationToken cancellationToken = default);
+        Task<V[]> GetFieldsOrderedAsync<V>(Expression<Func<TEntity, V>> selector, Expression<Func<TEntity, object>> orderBy, int offset, int limit = 25, CancellationToken cancellationToken = default);
+        Task<V[]> GetFieldsOrderedDescendinglyAsync<V>(Expression<Func<TEntity, V>> selector, Expression<Func<TEntity, object>> orderBy, int offset, int limit = 25, CancellationToken cancellationToken = default);
+        Task<V[]> GetFieldsFilteredAndOrderedAsync<V>(Expression<Func<TEntity, V>> selector, Expression<Func<TEntity, bool>> predicate, Expression<Func<TEntity, object>> orderBy, int offset, int limit = 25, CancellationToken cancellationToken = default);
+        Task<V[]> GetFieldsFilteredAndOrderedDescendinglyAsync<V>(Expression<Func<TEntity, V>> selector, Expression<Func<TEntity, bool>> predicate, Expression<Func<TEntity, object>> orderBy, int offset, int limit = 25, CancellationToken cancellationToken = default);
+
+        Task<bool> ExistsAsync(Expression<Func<TEntity, bool>> predicate, CancellationToken cancellationToken = default);
+        Task<int> CountAsync(Expression<Func<TEntity, bool>> predicate, CancellationToken cancellationToken = default);
+
+        /// <summary>
+        /// The query filters, sorts and pages the records.
+        /// </summary>
+        Task<TEntity[]> GetAsync(GetQuery<TEntity, TEntityId> query, CancellationToken cancellationToken = default);
+
+        /// <summary>
+        /// Counts the records the query's filter keeps, without its paging.
+        /// </summary>
+        Task<int> CountAsync(GetQuery<TEntity, TEntityId> query, CancellationToken cancellationToken = default);
+
+        Task<V[]> GetFieldsAsync<V>(Expression<Func<TEntity, V>> selector, GetQuery<TEntity, TEntityId> query, CancellationToken cancellationToken = default);
     }
 }

@@ -10,7 +10,7 @@ namespace Melrinix.X.Common.Core.Repositories;
 /// deleted, while the inherited reads are the ones that exclude them.
 /// </summary>
 public interface IRRepositoryOfDeletable<T, U, Q> :
-    IRRepository<T, U, Q> where T : IDeletableEntity<U> where Q : BaseQuery<T, U>
+    IRRepository<T, U, Q> where T : IDeletableEntity<U> where Q : GetQuery<T, U>
 {
     T FindEvenIfDeleted(U id);
 

@@ -17,7 +17,7 @@ public abstract class CRService<T, U, Q> :
     ICRService<T, U, Q>,
     ICService<T, U>
         where T : IEntity<U>
-        where Q : BaseQuery<T, U>
+        where Q : GetQuery<T, U>
 {
     /// <summary>
     /// Taking an ICRRepository here is what lets the casts to ICRepository below succeed, because

@@ -16,7 +16,7 @@ public abstract class CRUDService<T, U, Q> :
     IUService<T, U>,
     IDService<T, U>
         where T : IDeletableEntity<U>
-        where Q : BaseQuery<T, U>
+        where Q : GetQuery<T, U>
 {
     /// <summary>
     /// Taking an ICRUDRepository guarantees that the casts to ICRUDRepository, ICRepository,

@@ -1,8 +1,6 @@
 using Melrinix.X.Common.Core.DTOs.Requests;
-using Melrinix.X.Common.Core.DTOs.Results;
 using Melrinix.X.Common.Core.Entities;
 using Melrinix.X.Common.Core.Repositories;
-using Melrinix.X.Common.Core.Specifications;
 using System;
 using System.Linq;
 using System.Collections.Generic;

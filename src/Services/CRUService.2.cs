@@ -15,7 +15,7 @@ public abstract class CRUService<T, U, Q> :
     ICService<T, U>,
     IUService<T, U>
         where T : IEntity<U>
-        where Q : BaseQuery<T, U>
+        where Q : GetQuery<T, U>
 {
     /// <summary>
     /// Taking an ICRURepository guarantees that the casts to ICRURepository and IURepository below

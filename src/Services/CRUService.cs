@@ -20,7 +20,7 @@ namespace Melrinix.X.Common.Core.Services
         {
             ArgumentNullException.ThrowIfNull(t);
 
-            return Repo.UpdateAsync(t, cancellationToken);
+            return ((IURepository<TEntity, TEntityId>)Repo).UpdateAsync(t, cancellationToken);
         }
 
         public async virtual Task<TResponse> UpdateAsync<TResponse, TRequest>(TRequest r, CancellationToken cancellationToken = default) where TResponse : BaseResponse<TEntity, TEntityId>, new()
@@ -64,7 +64,7 @@ namespace Melrinix.X.Common.Core.Services
                 throw new ArgumentNullException(nameof(ts));
             }
 
-            return Repo.UpdateRangeAsync(arr, cancellationToken);
+            return ((IURepository<TEntity, TEntityId>)Repo).UpdateRangeAsync(arr, cancellationToken);
         }
 
         public async virtual Task<TResponse[]> UpdateRangeAsync<TResponse, TRequest>(IEnumerable<TRequest> r, CancellationToken cancellationToken = default) where TResponse : BaseResponse<TEntity, TEntityId>, new()

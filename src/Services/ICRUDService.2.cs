@@ -13,7 +13,7 @@ namespace Melrinix.X.Common.Core.Services
     public interface ICRUDService<T, U, Q>
         : ICService<T, U>, IRService<T, U, Q>, IUService<T, U>, IDService<T, U>
         where T : IDeletableEntity<U>
-        where Q : BaseQuery<T, U>
+        where Q : GetQuery<T, U>
     {
         /// <summary>
         /// Entities here must be IDeletableEntity, so this service also brings delete operations
@@ -31,7 +31,7 @@ namespace Melrinix.X.Common.Core.Services
     public interface ICRUService<T, U, Q>
         : ICService<T, U>, IRService<T, U, Q>, IUService<T, U>
         where T : IEntity<U>
-        where Q : BaseQuery<T, U>
+        where Q : GetQuery<T, U>
     {
         /// <summary>
         /// Returns an int count, as in ICRUDService. Declared again here because this interface
@@ -47,7 +47,7 @@ namespace Melrinix.X.Common.Core.Services
     public interface IRServiceOfDeletable<T, U, Q>
         : IRService<T, U, Q>
         where T : IDeletableEntity<U>
-        where Q : BaseQuery<T, U>
+        where Q : GetQuery<T, U>
     {
         /// <summary>
         /// Finds by key and also returns records marked as deleted. Use it when a deleted record
@@ -75,7 +75,7 @@ namespace Melrinix.X.Common.Core.Services
     /// </summary>
     public interface IRService<TEntity, TEntityId, TQuery>
         where TEntity : IEntity<TEntityId>
-        where TQuery : BaseQuery<TEntity, TEntityId>
+        where TQuery : GetQuery<TEntity, TEntityId>
     {
         /// <summary>
         /// Service-level key lookup with the same signature as the repository's. It has the same

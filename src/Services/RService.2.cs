@@ -14,7 +14,7 @@ namespace Melrinix.X.Common.Core.Services;
 /// </summary>
 public abstract class RService<T, U, Q> :
     IRService<T, U, Q> where T : IEntity<U>
-    where Q : BaseQuery<T, U>
+    where Q : GetQuery<T, U>
 {
     /// <summary>
     /// Stored as the narrowest read interface. Derived services cast it to the wider repository

@@ -13,7 +13,7 @@ namespace Melrinix.X.Common.Core.Services;
 public abstract class RServiceOfDeletable<T, U, Q> :
     RService<T, U, Q>,
     IRServiceOfDeletable<T, U, Q> where T : IDeletableEntity<U>
-    where Q : BaseQuery<T, U>
+    where Q : GetQuery<T, U>
 {
     /// <summary>
     /// Taking an IRRepositoryOfDeletable is what makes the casts in this class succeed.

@@ -1,4 +1,3 @@
-using Melrinix.X.Common.Core.DTOs.Options;
 using Melrinix.X.Common.Core.DTOs.Requests;
 using Melrinix.X.Common.Core.Entities;
 using Melrinix.X.Common.Core.Repositories;

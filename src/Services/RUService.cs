@@ -1,4 +1,3 @@
-using Melrinix.X.Common.Core.Contracts;
 using Melrinix.X.Common.Core.DTOs.Requests;
 using Melrinix.X.Common.Core.DTOs.Responses;
 using Melrinix.X.Common.Core.Entities;
@@ -44,7 +43,7 @@ public class RUService<TEntity, TEntityId> : RService<TEntity, TEntityId>, IRUSe
         _ = t ?? throw new ArgumentNullException(nameof(t));
         // The changes are handed to the repository only. Writing them to storage needs a separate
         // SaveChangesAsync call.
-        await Repo.UpdateAsync(t, cancellationToken).ConfigureAwait(false);
+        await ((IURepository<TEntity, TEntityId>)Repo).UpdateAsync(t, cancellationToken).ConfigureAwait(false);
     }
 
     /// <summary>
@@ -107,7 +106,7 @@ public class RUService<TEntity, TEntityId> : RService<TEntity, TEntityId>, IRUSe
             throw new ArgumentNullException(nameof(ts));
         }
 
-        await Repo.UpdateRangeAsync(array, cancellationToken).ConfigureAwait(false);
+        await ((IURepository<TEntity, TEntityId>)Repo).UpdateRangeAsync(array, cancellationToken).ConfigureAwait(false);
     }
 
     /// <summary>
@@ -232,7 +231,7 @@ public class RUService<TEntity, TEntityId> : RService<TEntity, TEntityId>, IRUSe
     /// <param name="cancellationToken">A cancellation token that can be used to cancel the asynchronous operation.</param>
     /// <returns>A task that represents the asynchronous save operation. The task result contains the number of entities written
     /// to the data store.</returns>
-    public virtual async Task<int> SaveChangesAsync(CancellationToken cancellationToken = default) => await Repo.SaveChangesAsync(cancellationToken).ConfigureAwait(false);
+    public virtual async Task<int> SaveChangesAsync(CancellationToken cancellationToken = default) => await ((IURepository<TEntity, TEntityId>)Repo).SaveChangesAsync(cancellationToken).ConfigureAwait(false);
 
     /// <summary>
     /// Asynchronously validates the specified instance and throws an exception if validation fails.

@@ -209,4 +209,27 @@ namespace Melrinix.X.Common.Core.DTOs.Queries
         protected virtual IOrderedQueryable<TEntity> InitialSort<TEntity>(IQueryable<TEntity> queryable) where TEntity : class, IEntity
             => null;
     }
+
+    /// <summary>
+    /// Query for one entity type: subclasses supply the sorting, and may filter or give a base
+    /// ordering.
+    /// </summary>
+    public abstract class GetQuery<TEntity, TEntityId> : GetQuery
+        where TEntity : IEntity<TEntityId>
+    {
+        /// <summary>
+        /// Filters the queryable; the base leaves it unchanged.
+        /// </summary>
+        public virtual IQueryable<TEntity> GetFiltered(IQueryable<TEntity> queryable) => queryable;
+
+        /// <summary>
+        /// Sorts the queryable.
+        /// </summary>
+        public abstract IOrderedQueryable<TEntity> GetSorted(IQueryable<TEntity> queryable);
+
+        /// <summary>
+        /// Override to return a base ordering that GetSorted builds on.
+        /// </summary>
+        protected virtual IOrderedQueryable<TEntity>? InitialSort(IQueryable<TEntity> queryable) => null;
+    }
 }
