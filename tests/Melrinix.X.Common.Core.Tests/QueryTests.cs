@@ -1,9 +1,9 @@
+using static Melrinix.X.Common.Core.Tests.TestData;
+
 namespace Melrinix.X.Common.Core.Tests;
 
 public class QueryTests
 {
-    static readonly DateTimeOffset Day = new(2024, 3, 2, 0, 0, 0, TimeSpan.Zero);
-
     static Item[] Items() =>
     [
         new() { Id = 3, Name = "b", Price = 5, CreatedAt = Day.AddHours(5) },
@@ -11,8 +11,6 @@ public class QueryTests
         new() { Id = 2, Name = "a", Price = 5, CreatedAt = Day.AddDays(1).AddHours(23) },
         new() { Id = 4, Name = "a", Price = 1, CreatedAt = Day },
     ];
-
-    static int[] Ids(IEnumerable<Item> items) => items.Select(x => x.Id).ToArray();
 
     [Theory]
     [InlineData("-price,name", new[] { 1, 2, 3, 4 })]
