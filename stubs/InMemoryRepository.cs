@@ -25,8 +25,8 @@ public class InMemoryRepository<T, U, Q>(params T[] items) :
 
     private static V[] Page<V>(IQueryable<V> queryable, int offset, int limit) => [.. queryable.Skip(offset).Take(limit)];
 
-    private static IQueryable<T> Apply(GetQuery<T, U> query, IQueryable<T> records) =>
-        query.GetSkipped(query.GetSorted(query.GetFiltered(records)));
+    private IQueryable<T> Apply(GetQuery<T, U> query) =>
+        query.GetSkipped(query.GetSorted(query.GetFiltered(Records)));
 
     private T Stored(T t) => _items.Single(x => x.Id!.Equals(t.Id));
 
@@ -64,7 +64,7 @@ public class InMemoryRepository<T, U, Q>(params T[] items) :
 
     #region Synchronous reads
 
-    public IEnumerable<T> Get(Q query) => [.. Apply(query, Records)];
+    public IEnumerable<T> Get(Q query) => [.. Apply(query)];
     public T Find(U id) => Records.FirstOrDefault(x => x.Id!.Equals(id))!;
     public T Find(Expression<Func<T, bool>> predicate) => Records.FirstOrDefault(predicate)!;
     public T FirstOrDefault(Expression<Func<T, bool>> predicate) => Records.FirstOrDefault(predicate)!;
@@ -116,9 +116,9 @@ public class InMemoryRepository<T, U, Q>(params T[] items) :
 
     #region Asynchronous reads of the current contracts
 
-    public Task<T[]> GetAsync(GetQuery<T, U> query, CancellationToken cancellationToken = default) => Task.FromResult<T[]>([.. Apply(query, Records)]);
+    public Task<T[]> GetAsync(GetQuery<T, U> query, CancellationToken cancellationToken = default) => Task.FromResult<T[]>([.. Apply(query)]);
     public Task<int> CountAsync(GetQuery<T, U> query, CancellationToken cancellationToken = default) => Task.FromResult(query.GetFiltered(Records).Count());
-    public Task<V[]> GetFieldsAsync<V>(Expression<Func<T, V>> selector, GetQuery<T, U> query, CancellationToken cancellationToken = default) => Task.FromResult<V[]>([.. Apply(query, Records).Select(selector)]);
+    public Task<V[]> GetFieldsAsync<V>(Expression<Func<T, V>> selector, GetQuery<T, U> query, CancellationToken cancellationToken = default) => Task.FromResult<V[]>([.. Apply(query).Select(selector)]);
     public Task<T> FindAsync(U id, CancellationToken cancellationToken = default) => Task.FromResult(Find(id));
     public Task<T?> FindAsync(Expression<Func<T, bool>> predicate, CancellationToken cancellationToken = default) => Task.FromResult<T?>(Find(predicate));
     public Task<T?> FirstOrDefaultAsync(Expression<Func<T, bool>> predicate, CancellationToken cancellationToken = default) => Task.FromResult<T?>(FirstOrDefault(predicate));
