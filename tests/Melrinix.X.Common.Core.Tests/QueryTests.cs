@@ -24,6 +24,14 @@ public class QueryTests
     }
 
     [Fact]
+    public void GetQuery_keeps_the_initial_sort_when_sort_is_empty_and_the_entity_has_no_typed_key()
+    {
+        var sorted = new TextFirstQuery().GetSorted(new[] { new Tag("b"), new Tag("a") }.AsQueryable());
+
+        Assert.Equal(["a", "b"], sorted.Select(x => x.Name));
+    }
+
+    [Fact]
     public void GetQuery_throws_when_no_sort_key_matches()
     {
         Assert.Throws<InvalidOperationException>(() => new PlainQuery { Sort = "bogus,-nothing" }.GetSorted(Items().AsQueryable()));

@@ -53,6 +53,18 @@ public class PlainQuery : GetQuery
 {
 }
 
+/// <summary>An entity without a typed key.</summary>
+public record Tag(string Name) : IEntity
+{
+    public override string ToString() => Name;
+}
+
+/// <summary>GetQuery with a base ordering by the entity's text.</summary>
+public class TextFirstQuery : GetQuery
+{
+    protected override IOrderedQueryable<TEntity> InitialSort<TEntity>(IQueryable<TEntity> queryable) => queryable.OrderBy(x => x.ToString());
+}
+
 public class ItemQuery : BaseQueryWithDate<Item, int>
 {
 }

@@ -95,19 +95,20 @@ namespace Melrinix.X.Common.Core.DTOs.Queries
                 .ToDictionary(x => x.Name.ToLowerInvariant(), x => x)
                 ?? throw new InvalidOperationException("No properties found for sorting");
 
-            // A type with no public properties cannot be sorted; the plain queryable is returned
-            // only if it is already ordered.
+            // A type with no public properties cannot be sorted by Sort; the InitialSort ordering is
+            // returned, else the plain queryable only if it is already ordered.
             if (properties.Count < 1)
-                return queryable as IOrderedQueryable<TEntity> ?? throw new InvalidOperationException("No properties found for sorting");
+                return orderedQueryable ?? queryable as IOrderedQueryable<TEntity> ?? throw new InvalidOperationException("No properties found for sorting");
 
             // An empty sort defaults to "id" only for entities implementing IEntity<>; it writes
-            // back into Sort, so later calls on this instance see "id".
+            // back into Sort, so later calls on this instance see "id". Other entities keep the
+            // InitialSort ordering.
             if (string.IsNullOrWhiteSpace(this.Sort))
             {
                 if (typeof(TEntity).GetInterfaces().Any(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IEntity<>)))
                     this.Sort = "id";
                 else
-                    return queryable as IOrderedQueryable<TEntity> ?? throw new InvalidOperationException("No properties found for sorting");
+                    return orderedQueryable ?? queryable as IOrderedQueryable<TEntity> ?? throw new InvalidOperationException("No properties found for sorting");
             }
 
             // Iterate through the sorting parameters
