@@ -114,10 +114,10 @@ where TEntity : IEntity<TEntityId> {
     CancellationToken cancellationToken = default)
     where TRequest : AddRequest<TEntity, TEntityId>
     where TResponse : BaseResponse<TEntity, TEntityId>, new() {
-        // Validation in the batch path is decided by the static request type, not per item, so a
-        // request type that is not IValidatable is never checked even if some items implement it.
-        if (typeof(IValidatable).IsAssignableFrom(typeof(TRequest))) {
-            IEnumerable<IValidatable> validatables = r.Cast<IValidatable>();
+        // As in the single add, validation is decided per item by its runtime type, so items
+        // declared as a base request type are still checked when they implement IValidatable.
+        if (r.Any(x => x is IValidatable)) {
+            IEnumerable<IValidatable> validatables = r.OfType<IValidatable>();
             await ValidateAsync(validatables, cancellationToken);
         }
         // Entities are built only after the whole batch has passed validation, so one invalid

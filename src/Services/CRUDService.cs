@@ -46,7 +46,10 @@ namespace Melrinix.X.Common.Core.Services
 
 			// A missing record is a no-op, not an error.
 			if (await FindAsync(x => x.Id.Equals(t.Id), cancellationToken) is { } entity)
+			{
+				t.Delete(entity);
 				await DeleteAsync(entity, cancellationToken);
+			}
 		}
 
 		public virtual async Task DeleteRangeAsync<TRequest>(IEnumerable<TRequest> ts, CancellationToken cancellationToken = default) where TRequest : DeleteRequest<TEntity, TEntityId>

@@ -103,6 +103,8 @@ namespace Melrinix.X.Common.Core.Services
                 rx.Update(dic[rx.Id]);
             }
 
+            await UpdateRangeAsync(dic.Values, cancellationToken);
+
             var list = new List<TResponse>();
 
             // Responses follow dictionary order, not request order, and hold one entry per
@@ -167,6 +169,8 @@ namespace Melrinix.X.Common.Core.Services
 
                 rx.Update(dic[rx.Id]);
             }
+
+            await UpdateRangeAsync(dic.Values, cancellationToken);
 
             return dic.Values.ToArray();
         }

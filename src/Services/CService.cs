@@ -144,14 +144,13 @@ public class CService<TEntity, TEntityId> : ICService<TEntity, TEntityId>
         where TResponse : BaseResponse<TEntity, TEntityId>, new()
         where TRequest : AddRequest<TEntity, TEntityId>
     {
-        // Here validation is decided by the declared type TRequest, not by each element. If
-        // TRequest itself does not implement IValidatable, no element is validated, even one whose
-        // runtime type does.
-        if (typeof(IValidatable).IsAssignableFrom(typeof(TRequest)))
+        // As in the single add, validation is decided per element by its runtime type, so
+        // elements declared as a base request type are still checked when they implement
+        // IValidatable.
+        if (r.Any(x => x is IValidatable))
         {
-            // Every element is a TRequest, so the cast succeeds for each one once TRequest is
-            // known to implement IValidatable.
-            IEnumerable<IValidatable> validatables = r.Cast<IValidatable>();
+            // Only the elements that implement IValidatable are checked.
+            IEnumerable<IValidatable> validatables = r.OfType<IValidatable>();
             await ValidateAsync(validatables, cancellationToken);
         }
         // The requests are enumerated again here, after validation, so the sequence must yield the

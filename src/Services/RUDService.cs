@@ -54,6 +54,7 @@ public class RUDService  <TEntity, TEntityId> :
             return;
         }
 
+        t.Delete(item);
         await DeleteAsync(item, cancellationToken);
     }
 

@@ -150,6 +150,9 @@ public class RUService<TEntity, TEntityId> : RService<TEntity, TEntityId>, IRUSe
                 x.Update(a[x.Id]);
             }
 
+            // The changed records are handed to the repository through the virtual UpdateRangeAsync.
+            await UpdateRangeAsync(a.Values, cancellationToken).ConfigureAwait(false);
+
             var l = new List<TResponse>();
             // Responses follow the order of the loaded dictionary, not the order of the requests.
             // They hold one entry per distinct record found.
@@ -216,6 +219,7 @@ public class RUService<TEntity, TEntityId> : RService<TEntity, TEntityId>, IRUSe
             foreach (var x in r) {
                 x.Update(a[x.Id]);
             }
+            await UpdateRangeAsync(a.Values, cancellationToken).ConfigureAwait(false);
 
             // The returned records are the same instances that the requests modified. Their order
             // follows the dictionary, not the requests.

@@ -1,3 +1,4 @@
+using Melrinix.X.Common.Core.DTOs.Requests;
 using Melrinix.X.Common.Core.Services;
 using static Melrinix.X.Common.Core.Tests.TestData;
 using Repo = Melrinix.X.Common.Core.Stubs.InMemoryRepository<Melrinix.X.Common.Core.Tests.Item, int, Melrinix.X.Common.Core.Tests.ItemQuery>;
@@ -55,7 +56,7 @@ public class CreateServiceTests
     {
         var service = Service(kind, Seed());
 
-        await Assert.ThrowsAsync<InvalidOperationException>(() => service.AddRangeAsync<ItemResponse, AddItem>([new() { Id = 8, Name = "x" }, new() { Id = 9 }]));
+        await Assert.ThrowsAsync<InvalidOperationException>(() => service.AddRangeAsync<ItemResponse, AddRequest<Item, int>>([new AddItem { Id = 8, Name = "x" }, new AddItem { Id = 9 }]));
         Assert.Equal(0, await service.SaveChangesAsync());
 
         var responses = await service.AddRangeAsync<ItemResponse, AddItem>([new() { Id = 9, Name = "y" }, new() { Id = 8, Name = "x" }]);

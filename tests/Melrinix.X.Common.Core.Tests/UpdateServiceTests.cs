@@ -15,15 +15,15 @@ public class UpdateServiceTests
     };
 
     /// <summary>RUService and CRUService declare the same request-based updates under different interfaces.</summary>
-    static (Func<RenameItem, Task<ItemResponse?>> One, Func<RenameItem[], Task<ItemResponse[]>> Many, Func<Task<int>> Save) ByRequest(string kind, Repo repo)
+    static (Func<RenameItem, Task<ItemResponse?>> One, Func<RenameItem[], Task<ItemResponse[]>> Many, Func<Task<int>> Save, Func<RenameItem[], Task<Item[]>> ManyEntities) ByRequest(string kind, Repo repo)
     {
         if (kind == "RU")
         {
             var ru = new RUService<Item, int>(repo);
-            return (r => ru.UpdateAsync<ItemResponse, RenameItem>(r), r => ru.UpdateRangeAsync<ItemResponse, RenameItem>(r), () => ru.SaveChangesAsync());
+            return (r => ru.UpdateAsync<ItemResponse, RenameItem>(r), r => ru.UpdateRangeAsync<ItemResponse, RenameItem>(r), () => ru.SaveChangesAsync(), r => ru.UpdateRangeAsync(r));
         }
         var cru = new CRUService<Item, int>(repo);
-        return (async r => await cru.UpdateAsync<ItemResponse, RenameItem>(r), r => cru.UpdateRangeAsync<ItemResponse, RenameItem>(r), () => cru.SaveChangesAsync());
+        return (async r => await cru.UpdateAsync<ItemResponse, RenameItem>(r), r => cru.UpdateRangeAsync<ItemResponse, RenameItem>(r), () => cru.SaveChangesAsync(), r => cru.UpdateRangeAsync(r));
     }
 
     [Theory]
@@ -56,7 +56,7 @@ public class UpdateServiceTests
     public async Task Update_by_request_changes_the_stored_record_and_returns_it(string kind)
     {
         var repo = Seed();
-        var (one, _, save) = ByRequest(kind, repo);
+        var (one, _, save, _) = ByRequest(kind, repo);
 
         var response = await one(new RenameItem { Id = 2, Name = "z" });
 
@@ -70,7 +70,7 @@ public class UpdateServiceTests
     [InlineData("CRU")]
     public async Task Update_by_request_gives_null_for_a_missing_id_and_refuses_an_invalid_request(string kind)
     {
-        var (one, _, save) = ByRequest(kind, Seed());
+        var (one, _, save, _) = ByRequest(kind, Seed());
 
         Assert.Null(await one(new RenameItem { Id = 99, Name = "z" }));
         await Assert.ThrowsAsync<InvalidOperationException>(() => one(new RenameItem { Id = 2, Name = "" }));
@@ -83,12 +83,15 @@ public class UpdateServiceTests
     public async Task UpdateRange_by_request_updates_each_record_and_throws_for_a_missing_id(string kind)
     {
         var repo = Seed();
-        var (_, many, _) = ByRequest(kind, repo);
+        var (_, many, save, manyEntities) = ByRequest(kind, repo);
 
         var responses = await many([new() { Id = 3, Name = "y" }, new() { Id = 1, Name = "x" }]);
 
         Assert.Equal([(1, "x"), (3, "y")], responses.Select(x => (x.Id, x.Name)).Order());
+        Assert.Equal(2, await save());
         Assert.Equal(["x", "b", "y"], repo.Get(0).Select(x => x.Name));
+        Assert.Equal(["w"], (await manyEntities([new() { Id = 2, Name = "w" }])).Select(x => x.Name));
+        Assert.Equal(1, await save());
         await Assert.ThrowsAsync<KeyNotFoundException>(() => many([new() { Id = 1, Name = "x" }, new() { Id = 99, Name = "q" }]));
     }
 }
