@@ -54,10 +54,10 @@ namespace Melrinix.X.Common.Core.Services
 
 		public virtual async Task DeleteRangeAsync<TRequest>(IEnumerable<TRequest> ts, CancellationToken cancellationToken = default) where TRequest : DeleteRequest<TEntity, TEntityId>
 		{
-			// The check is on the request type, not on each item, so Cast succeeds for every
-			// element. The whole batch is validated before any lookup.
-			if (typeof(IValidatable).IsAssignableFrom(typeof(TRequest)))
-				await ValidateAsync(ts.Cast<IValidatable>(), cancellationToken);
+			// As in the single delete, each request is validated when its runtime type implements
+			// IValidatable. The whole batch is validated before any lookup.
+			if (ts.Any(x => x is IValidatable))
+				await ValidateAsync(ts.OfType<IValidatable>(), cancellationToken);
 
 			// ToDictionary throws on duplicate Ids, so each request in a batch must name a
 			// different record. An empty batch gives an empty dictionary and a page size of zero.
@@ -88,8 +88,8 @@ namespace Melrinix.X.Common.Core.Services
 
 		public virtual async Task RemoveRangeAsync<TRequest>(IEnumerable<TRequest> ts, CancellationToken cancellationToken = default) where TRequest : DeleteRequest<TEntity, TEntityId>
 		{
-			if (typeof(IValidatable).IsAssignableFrom(typeof(TRequest)))
-				await ValidateAsync(ts.Cast<IValidatable>(), cancellationToken);
+			if (ts.Any(x => x is IValidatable))
+				await ValidateAsync(ts.OfType<IValidatable>(), cancellationToken);
 
 			// Duplicate Ids are not rejected here. ids.Length can then exceed the number of
 			// distinct matches, which still fits within the page size.

@@ -76,11 +76,11 @@ namespace Melrinix.X.Common.Core.Services
                 return [];
             }
 
-            // The check uses the static TRequest type, so the requests are validated only when
-            // TRequest itself implements IValidatable.
-            if (typeof(IValidatable).IsAssignableFrom(typeof(TRequest)))
+            // As in the single update, each request is validated when its runtime type implements
+            // IValidatable.
+            if (r.Any(x => x is IValidatable))
             {
-                var re = r.Cast<IValidatable>();
+                var re = r.OfType<IValidatable>();
 
                 await ValidateAsync(re, cancellationToken);
             }
@@ -151,9 +151,9 @@ namespace Melrinix.X.Common.Core.Services
                 return [];
             }
 
-            if (typeof(IValidatable).IsAssignableFrom(typeof(TRequest)))
+            if (r.Any(x => x is IValidatable))
             {
-                var re = r.Cast<IValidatable>();
+                var re = r.OfType<IValidatable>();
 
                 await ValidateAsync(re, cancellationToken);
             }

@@ -61,11 +61,11 @@ public class RUDService  <TEntity, TEntityId> :
     public virtual async Task DeleteRangeAsync<TRequest>(IEnumerable<TRequest> ts, CancellationToken cancellationToken=default)
         where TRequest :DeleteRequest<TEntity, TEntityId>
     {
-        // Validation is decided by the request type, so every element is cast; a TRequest that is
-        // not IValidatable skips validation entirely.
-        if (typeof(IValidatable).IsAssignableFrom(typeof(TRequest)))
+        // As in the single delete, each request is validated when its runtime type implements
+        // IValidatable.
+        if (ts.Any(x => x is IValidatable))
         {
-            await ValidateAsync(ts.Cast<IValidatable>(), cancellationToken);
+            await ValidateAsync(ts.OfType<IValidatable>(), cancellationToken);
         }
         // Ids must be unique across the requests: ToDictionary throws ArgumentException on a
         // duplicate id, so the whole batch fails before anything is loaded.
@@ -130,9 +130,9 @@ public class RUDService  <TEntity, TEntityId> :
     public virtual async Task RemoveRangeAsync<TRequest>(IEnumerable<TRequest> ts, CancellationToken cancellationToken = default)
         where TRequest : DeleteRequest<TEntity, TEntityId>
     {
-        if (typeof(IValidatable).IsAssignableFrom(typeof(TRequest)))
+        if (ts.Any(x => x is IValidatable))
         {
-            await ValidateAsync(ts.Cast<IValidatable>(),cancellationToken);
+            await ValidateAsync(ts.OfType<IValidatable>(),cancellationToken);
         }
 
         var ids = ts.Select(x => x.Id).ToArray();

@@ -126,11 +126,11 @@ public class RUService<TEntity, TEntityId> : RService<TEntity, TEntityId>, IRUSe
     /// requests are provided, the array will be empty.</returns>
     public virtual async Task<TResponse[]> UpdateRangeAsync<TResponse, TRequest>(IEnumerable<TRequest> r, CancellationToken cancellationToken = default) where TResponse : BaseResponse<TEntity, TEntityId>, new() where TRequest : UpdateRequest<TEntity, TEntityId> {
         if (r.Any()) {
-            // The check is made on the type argument, not on each instance. So either every
-            // request is cast to IValidatable or none is, and the Cast cannot fail for a single
-            // element.
-            if (typeof(TRequest).IsAssignableTo(typeof(IValidatable))) {
-                var c = r.Cast<IValidatable>();
+            // As in the single update, validation is decided per request by its runtime type, so
+            // requests declared as a base request type are still checked when they implement
+            // IValidatable.
+            if (r.Any(x => x is IValidatable)) {
+                var c = r.OfType<IValidatable>();
                 // All requests are validated before any record is loaded or changed. One invalid
                 // request therefore stops the whole batch with no record modified.
                 await ValidateAsync(c, cancellationToken).ConfigureAwait(false);
@@ -206,8 +206,8 @@ public class RUService<TEntity, TEntityId> : RService<TEntity, TEntityId>, IRUSe
     /// empty array.</returns>
     public virtual async Task<TEntity[]> UpdateRangeAsync<TRequest>(IEnumerable<TRequest> r, CancellationToken cancellationToken = default) where TRequest : UpdateRequest<TEntity, TEntityId> {
         if (r.Any()) {
-            if (typeof(TRequest).IsAssignableTo(typeof(IValidatable))) {
-                var c = r.Cast<IValidatable>();
+            if (r.Any(x => x is IValidatable)) {
+                var c = r.OfType<IValidatable>();
                 await ValidateAsync(c, cancellationToken).ConfigureAwait(false);
             }
 

@@ -1,3 +1,4 @@
+using Melrinix.X.Common.Core.DTOs.Requests;
 using Melrinix.X.Common.Core.Services;
 using static Melrinix.X.Common.Core.Tests.TestData;
 using Repo = Melrinix.X.Common.Core.Stubs.InMemoryRepository<Melrinix.X.Common.Core.Tests.Item, int, Melrinix.X.Common.Core.Tests.ItemQuery>;
@@ -14,16 +15,16 @@ public class DeleteServiceTests
         _ => new CRUDService<Item, int>(repo),
     };
 
-    /// <summary>RUDService and CRUDService declare the same request-based deletes under different interfaces.</summary>
+    /// <summary>RUDService and CRUDService declare the same request-based deletes under different interfaces. The batch is declared as the base request type.</summary>
     static (Func<DeleteItem, Task> One, Func<DeleteItem[], Task> Many, Func<Task<int>> Save) ByRequest(string kind, Repo repo)
     {
         if (kind == "RUD")
         {
             var rud = new RUDService<Item, int>(repo);
-            return (r => rud.DeleteAsync(r), r => rud.DeleteRangeAsync(r), () => rud.SaveChangesAsync());
+            return (r => rud.DeleteAsync(r), r => rud.DeleteRangeAsync<DeleteRequest<Item, int>>(r), () => rud.SaveChangesAsync());
         }
         var crud = new CRUDService<Item, int>(repo);
-        return (r => crud.DeleteAsync(r), r => crud.DeleteRangeAsync(r), () => crud.SaveChangesAsync());
+        return (r => crud.DeleteAsync(r), r => crud.DeleteRangeAsync<DeleteRequest<Item, int>>(r), () => crud.SaveChangesAsync());
     }
 
     [Theory]
@@ -75,11 +76,12 @@ public class DeleteServiceTests
     [Theory]
     [InlineData("RUD")]
     [InlineData("CRUD")]
-    public async Task DeleteRange_by_request_applies_each_request_skips_unknown_ids_and_rejects_duplicates(string kind)
+    public async Task DeleteRange_by_request_applies_each_request_skips_unknown_ids_and_rejects_invalid_requests_and_duplicates(string kind)
     {
         var repo = Seed();
         var (_, many, save) = ByRequest(kind, repo);
 
+        await Assert.ThrowsAsync<InvalidOperationException>(() => many([new() { Id = 3 }, new() { Id = 0 }]));
         await Assert.ThrowsAsync<ArgumentException>(() => many([new() { Id = 1 }, new() { Id = 1 }]));
         await many([new() { Id = 3 }, new() { Id = 99 }, new() { Id = 1 }]);
 

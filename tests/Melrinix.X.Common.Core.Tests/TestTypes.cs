@@ -43,8 +43,9 @@ public class RenameItem : UpdateRequest<Item, int>, IValidatable
     public override void Update(Item t) => t.Name = Name;
 }
 
-public class DeleteItem : DeleteRequest<Item, int>
+public class DeleteItem : DeleteRequest<Item, int>, IValidatable
 {
+    public bool IsValid() => Id > 0;
     public override void Delete(Item t) => t.Name = "gone";
 }
 

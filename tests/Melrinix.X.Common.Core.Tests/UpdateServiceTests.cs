@@ -1,3 +1,4 @@
+using Melrinix.X.Common.Core.DTOs.Requests;
 using Melrinix.X.Common.Core.Services;
 using static Melrinix.X.Common.Core.Tests.TestData;
 using Repo = Melrinix.X.Common.Core.Stubs.InMemoryRepository<Melrinix.X.Common.Core.Tests.Item, int, Melrinix.X.Common.Core.Tests.ItemQuery>;
@@ -14,16 +15,16 @@ public class UpdateServiceTests
         _ => new CRUService<Item, int>(repo),
     };
 
-    /// <summary>RUService and CRUService declare the same request-based updates under different interfaces.</summary>
+    /// <summary>RUService and CRUService declare the same request-based updates under different interfaces. The batches are declared as the base request type.</summary>
     static (Func<RenameItem, Task<ItemResponse?>> One, Func<RenameItem[], Task<ItemResponse[]>> Many, Func<Task<int>> Save, Func<RenameItem[], Task<Item[]>> ManyEntities) ByRequest(string kind, Repo repo)
     {
         if (kind == "RU")
         {
             var ru = new RUService<Item, int>(repo);
-            return (r => ru.UpdateAsync<ItemResponse, RenameItem>(r), r => ru.UpdateRangeAsync<ItemResponse, RenameItem>(r), () => ru.SaveChangesAsync(), r => ru.UpdateRangeAsync(r));
+            return (r => ru.UpdateAsync<ItemResponse, RenameItem>(r), r => ru.UpdateRangeAsync<ItemResponse, UpdateRequest<Item, int>>(r), () => ru.SaveChangesAsync(), r => ru.UpdateRangeAsync<UpdateRequest<Item, int>>(r));
         }
         var cru = new CRUService<Item, int>(repo);
-        return (async r => await cru.UpdateAsync<ItemResponse, RenameItem>(r), r => cru.UpdateRangeAsync<ItemResponse, RenameItem>(r), () => cru.SaveChangesAsync(), r => cru.UpdateRangeAsync(r));
+        return (async r => await cru.UpdateAsync<ItemResponse, RenameItem>(r), r => cru.UpdateRangeAsync<ItemResponse, UpdateRequest<Item, int>>(r), () => cru.SaveChangesAsync(), r => cru.UpdateRangeAsync<UpdateRequest<Item, int>>(r));
     }
 
     [Theory]
@@ -80,11 +81,14 @@ public class UpdateServiceTests
     [Theory]
     [InlineData("RU")]
     [InlineData("CRU")]
-    public async Task UpdateRange_by_request_updates_each_record_and_throws_for_a_missing_id(string kind)
+    public async Task UpdateRange_by_request_updates_each_record_and_refuses_invalid_requests_and_missing_ids(string kind)
     {
         var repo = Seed();
         var (_, many, save, manyEntities) = ByRequest(kind, repo);
 
+        await Assert.ThrowsAsync<InvalidOperationException>(() => many([new() { Id = 3, Name = "y" }, new() { Id = 1, Name = "" }]));
+        await Assert.ThrowsAsync<InvalidOperationException>(() => manyEntities([new() { Id = 2, Name = "" }]));
+        Assert.Equal(0, await save());
         var responses = await many([new() { Id = 3, Name = "y" }, new() { Id = 1, Name = "x" }]);
 
         Assert.Equal([(1, "x"), (3, "y")], responses.Select(x => (x.Id, x.Name)).Order());
