@@ -40,7 +40,7 @@ public class RService<TEntity, TEntityId> : IRService<TEntity, TEntityId>
         Repo = repo;
     }
 
-    #region I
+    #region Single reads
 
     /// <summary>
     /// Asynchronously finds the entity with the specified identifier.
@@ -122,7 +122,7 @@ public class RService<TEntity, TEntityId> : IRService<TEntity, TEntityId>
 
     #endregion
 
-    #region A
+    #region Paged reads
     
     /// <summary>
     /// Asynchronously gets all entities, thar are not deleted, that have identifiers greater than or equal 
@@ -469,7 +469,7 @@ public class RService<TEntity, TEntityId> : IRService<TEntity, TEntityId>
 
     #endregion
 
-    #region B
+    #region Exists and count
     
     /// <summary>
     /// Asynchronously determines whether any entity, thar is not deleted, satisfies the specified predicate.
@@ -513,7 +513,7 @@ public class RService<TEntity, TEntityId> : IRService<TEntity, TEntityId>
     
     #endregion
 
-    #region D
+    #region Responses and queries
 
     /// <summary>
     /// Asynchronously gets all entities, thar are not deleted, that satisfy the specified predicate starting from the specified offset, 
