@@ -48,7 +48,7 @@ public class RUDService  <TEntity, TEntityId> :
             await ValidateAsync(validatable, cancellationToken);
         }
         // A missing record is not an error: the call returns without deleting.
-        var item = await FindAsync(x => ((IEntity<TEntityId>)x).Id.Equals(t.Id), cancellationToken);
+        var item = await FindAsync(x => x.Id.Equals(t.Id), cancellationToken);
         if (item is null)
         {
             return;
@@ -74,7 +74,7 @@ public class RUDService  <TEntity, TEntityId> :
 
         // Take is bounded by the number of distinct ids, so a match for each requested id fits in
         // one page; ids with no stored record simply drop out.
-        var items=(await GetFilteredAsync(x => ids.Contains(((IEntity<TEntityId>)x).Id), 0, mapped.Count,cancellationToken))
+        var items=(await GetFilteredAsync(x => ids.Contains(x.Id), 0, mapped.Count,cancellationToken))
             .ToDictionary(x=>x.Id,x=>x);
 
         foreach (var (id, tRequest) in mapped)
@@ -118,7 +118,7 @@ public class RUDService  <TEntity, TEntityId> :
             await ValidateAsync(validatable, cancellationToken);
         }
 
-        var item = await FindAsync(x => ((IEntity<TEntityId>)x).Id.Equals(t.Id), cancellationToken);
+        var item = await FindAsync(x => x.Id.Equals(t.Id), cancellationToken);
         if (item is null)
         {
             return;
@@ -136,7 +136,7 @@ public class RUDService  <TEntity, TEntityId> :
         }
 
         var ids = ts.Select(x => x.Id).ToArray();
-        var items = await GetFilteredAsync(x => ids.Contains(((IEntity<TEntityId>)x).Id), 0, ids.Length, cancellationToken);
+        var items = await GetFilteredAsync(x => ids.Contains(x.Id), 0, ids.Length, cancellationToken);
         // Same guard as the batch delete: the entity overload rejects an empty sequence. Unlike
         // DeleteRangeAsync, requests are not consulted per entity here.
         if (items.Any())
