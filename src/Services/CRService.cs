@@ -124,17 +124,17 @@ where TEntity : IEntity<TEntityId> {
         // request rejects the batch before anything reaches the repository.
         TEntity[] toAdd = r.Select(t => t.GetEntity()).ToArray();
         await AddRangeAsync(toAdd, cancellationToken).ConfigureAwait(false);
-        List<TResponse> response = new();
+        List<TResponse> responses = new();
         // Responses are built in the same order as the requests, so the result at index i matches
         // request i.
-        foreach(TEntity dt in toAdd) {
-            TResponse res = new();
-            res.Set(dt);
-            response.Add(res);
+        foreach(TEntity entity in toAdd) {
+            TResponse response = new();
+            response.Set(entity);
+            responses.Add(response);
         }
         // Details are filled once for the whole list rather than once per response.
-        await FillAdditionalDetailsAsync<TResponse>(response, cancellationToken);
-        return response.ToArray();
+        await FillAdditionalDetailsAsync<TResponse>(responses, cancellationToken);
+        return responses.ToArray();
     }
     /// <summary>
     /// Save context's changes asynchronously.

@@ -26,28 +26,28 @@ namespace Melrinix.X.Common.Core.Services
         public async virtual Task<TResponse> UpdateAsync<TResponse, TRequest>(TRequest r, CancellationToken cancellationToken = default) where TResponse : BaseResponse<TEntity, TEntityId>, new()
                                                                                                                                           where TRequest : UpdateRequest<TEntity, TEntityId>
         {
-            if (r is IValidatable re)
+            if (r is IValidatable validatable)
             {
-                await ValidateAsync(re, cancellationToken).ConfigureAwait(false);
+                await ValidateAsync(validatable, cancellationToken).ConfigureAwait(false);
             }
 
             // A null result means no record has this id; the caller then gets null instead of an
             // exception.
-            var x = await FindAsync(x => x.Id!.Equals(r.Id), cancellationToken);
+            var entity = await FindAsync(x => x.Id!.Equals(r.Id), cancellationToken);
 
-            if (x is null)
+            if (entity is null)
             {
                 return default!;
             }
 
-            r.Update(x);
+            r.Update(entity);
 
             // Persist before building the response, so the response reflects the stored state.
-            await UpdateAsync(x, cancellationToken);
+            await UpdateAsync(entity, cancellationToken);
 
             var response = new TResponse();
 
-            response.Set(x);
+            response.Set(entity);
 
             await FillAdditionalDetailsAsync(response, cancellationToken);
 
@@ -80,27 +80,25 @@ namespace Melrinix.X.Common.Core.Services
             // IValidatable.
             if (r.Any(x => x is IValidatable))
             {
-                var re = r.OfType<IValidatable>();
-
-                await ValidateAsync(re, cancellationToken);
+                await ValidateAsync(r.OfType<IValidatable>(), cancellationToken);
             }
 
             var ids = r.Select(x => x.Id);
 
             // The page size equals the request count, so with duplicate ids fewer distinct records
             // come back, and every requested id shares the one page.
-            var rr = await GetFilteredAsync(x => ids.Contains(x.Id), 0, r.Count(), cancellationToken);
+            var entities = await GetFilteredAsync(x => ids.Contains(x.Id), 0, r.Count(), cancellationToken);
 
             // Keys come from the stored records, so each record appears once even if several
             // requests name it; those requests are applied in order to the same instance.
-            var dic = rr.ToDictionary(x => x.Id);
+            var dic = entities.ToDictionary(x => x.Id);
 
-            foreach (var rx in r)
+            foreach (var request in r)
             {
 
                 // Throws KeyNotFoundException when a requested id has no stored record; unlike the
                 // single-item overload, missing records are not skipped.
-                rx.Update(dic[rx.Id]);
+                request.Update(dic[request.Id]);
             }
 
             await UpdateRangeAsync(dic.Values, cancellationToken);
@@ -125,23 +123,23 @@ namespace Melrinix.X.Common.Core.Services
 
         public async virtual Task<TEntity> UpdateAsync<TRequest>(TRequest r, CancellationToken cancellationToken = default) where TRequest : UpdateRequest<TEntity, TEntityId>
         {
-            if (r is IValidatable re)
+            if (r is IValidatable validatable)
             {
-                await ValidateAsync(re, cancellationToken).ConfigureAwait(false);
+                await ValidateAsync(validatable, cancellationToken).ConfigureAwait(false);
             }
 
-            var x = await FindAsync(x => x.Id!.Equals(r.Id), cancellationToken);
+            var entity = await FindAsync(x => x.Id!.Equals(r.Id), cancellationToken);
 
-            if (x is null)
+            if (entity is null)
             {
                 return default!;
             }
 
-            r.Update(x);
+            r.Update(entity);
 
-            await UpdateAsync(x, cancellationToken);
+            await UpdateAsync(entity, cancellationToken);
 
-            return x;
+            return entity;
         }
 
         public async virtual Task<TEntity[]> UpdateRangeAsync<TRequest>(IEnumerable<TRequest> r, CancellationToken cancellationToken = default) where TRequest : UpdateRequest<TEntity, TEntityId>
@@ -153,21 +151,19 @@ namespace Melrinix.X.Common.Core.Services
 
             if (r.Any(x => x is IValidatable))
             {
-                var re = r.OfType<IValidatable>();
-
-                await ValidateAsync(re, cancellationToken);
+                await ValidateAsync(r.OfType<IValidatable>(), cancellationToken);
             }
 
             var ids = r.Select(x => x.Id);
 
-            var rr = await GetFilteredAsync(x => ids.Contains(x.Id), 0, r.Count(), cancellationToken);
+            var entities = await GetFilteredAsync(x => ids.Contains(x.Id), 0, r.Count(), cancellationToken);
 
-            var dic = rr.ToDictionary(x => x.Id);
+            var dic = entities.ToDictionary(x => x.Id);
 
-            foreach (var rx in r)
+            foreach (var request in r)
             {
 
-                rx.Update(dic[rx.Id]);
+                request.Update(dic[request.Id]);
             }
 
             await UpdateRangeAsync(dic.Values, cancellationToken);

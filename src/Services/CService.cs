@@ -117,12 +117,12 @@ public class CService<TEntity, TEntityId> : ICService<TEntity, TEntityId>
     {
         // A sequence that is not already an array is copied once, so the checks below and the
         // repository all see the same items and a lazy source is not run again.
-        TEntity[]? _ts = ts as TEntity[] ?? ts.ToArray();
+        TEntity[]? array = ts as TEntity[] ?? ts.ToArray();
         // An empty batch is rejected the same way as a null one, so callers get
         // ArgumentNullException for both.
-        if (_ts is null || !_ts.Any() || _ts.Any(t => t is null))
+        if (array is null || !array.Any() || array.Any(t => t is null))
         { throw new ArgumentNullException(nameof(ts)); }
-        await Repo.AddRangeAsync(_ts, cancellationToken).ConfigureAwait(false);
+        await Repo.AddRangeAsync(array, cancellationToken).ConfigureAwait(false);
     }
 
     /// <summary>

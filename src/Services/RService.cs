@@ -539,19 +539,19 @@ public class RService<TEntity, TEntityId> : IRService<TEntity, TEntityId>
     {
         // The query object is handed to the repository whole, so filtering, ordering and paging
         // all come from it.
-        TEntity[] dt = await Repo.GetAsync(query, cancellationToken).ConfigureAwait(false);
-        List<V> response = new();
+        TEntity[] entities = await Repo.GetAsync(query, cancellationToken).ConfigureAwait(false);
+        List<V> responses = new();
         // Each entity becomes one new response, in the order the repository returned them.
-        foreach (TEntity t in dt)
+        foreach (TEntity t in entities)
         {
             V v = new();
             v.Set(t);
-            response.Add(v);
+            responses.Add(v);
         }
         // The explicit type argument V rules out the single-response overload, because a List<V>
         // is not a V. The whole list therefore goes to the collection overload in one call.
-        await FillAdditionalDetailsAsync<V>(response, cancellationToken);
-        return response.ToArray();
+        await FillAdditionalDetailsAsync<V>(responses, cancellationToken);
+        return responses.ToArray();
     }
 
     /// <summary>

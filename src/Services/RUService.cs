@@ -81,11 +81,11 @@ public class RUService<TEntity, TEntityId> : RService<TEntity, TEntityId>, IRUSe
 
         // The response is built from the already-updated record. Additional details are filled in
         // only after Set, so they can depend on the new values.
-        var o = new TResponse();
-        o.Set(t);
-        await FillAdditionalDetailsAsync(o, cancellationToken).ConfigureAwait(false);
+        var response = new TResponse();
+        response.Set(t);
+        await FillAdditionalDetailsAsync(response, cancellationToken).ConfigureAwait(false);
 
-        return o;
+        return response;
     }
 
     /// <summary>
@@ -130,10 +130,9 @@ public class RUService<TEntity, TEntityId> : RService<TEntity, TEntityId>, IRUSe
             // requests declared as a base request type are still checked when they implement
             // IValidatable.
             if (r.Any(x => x is IValidatable)) {
-                var c = r.OfType<IValidatable>();
                 // All requests are validated before any record is loaded or changed. One invalid
                 // request therefore stops the whole batch with no record modified.
-                await ValidateAsync(c, cancellationToken).ConfigureAwait(false);
+                await ValidateAsync(r.OfType<IValidatable>(), cancellationToken).ConfigureAwait(false);
             }
 
             // This projection is deferred, so it is evaluated when the filter runs against the
@@ -142,30 +141,30 @@ public class RUService<TEntity, TEntityId> : RService<TEntity, TEntityId>, IRUSe
             // The page size is the request count, so one query starting at offset 0 can return
             // every requested record. For example, 3 requests ask for at most 3 records. Keying by
             // Id lets each request find its record without scanning the list again.
-            var a = (await GetFilteredAsync(x => ids.Contains(x.Id), 0, r.Count(), cancellationToken).ConfigureAwait(false)).ToDictionary(x => x.Id);
+            var entities = (await GetFilteredAsync(x => ids.Contains(x.Id), 0, r.Count(), cancellationToken).ConfigureAwait(false)).ToDictionary(x => x.Id);
 
             foreach (var x in r) {
                 // Each request is applied to the record with its own Id. If a request's Id matched
                 // no stored record, this indexer lookup throws rather than skipping that request.
-                x.Update(a[x.Id]);
+                x.Update(entities[x.Id]);
             }
 
             // The changed records are handed to the repository through the virtual UpdateRangeAsync.
-            await UpdateRangeAsync(a.Values, cancellationToken).ConfigureAwait(false);
+            await UpdateRangeAsync(entities.Values, cancellationToken).ConfigureAwait(false);
 
-            var l = new List<TResponse>();
+            var responses = new List<TResponse>();
             // Responses follow the order of the loaded dictionary, not the order of the requests.
             // They hold one entry per distinct record found.
-            foreach (var i in a) {
-                var o = new TResponse();
-                o.Set(i.Value);
-                l.Add(o);
+            foreach (var item in entities) {
+                var response = new TResponse();
+                response.Set(item.Value);
+                responses.Add(response);
             }
 
             // Additional details are filled for the whole list in one call, not once per response.
-            await FillAdditionalDetailsAsync(l, cancellationToken).ConfigureAwait(false);
+            await FillAdditionalDetailsAsync(responses, cancellationToken).ConfigureAwait(false);
 
-            return [.. l];
+            return [.. responses];
         }
 
         return [];
@@ -207,23 +206,22 @@ public class RUService<TEntity, TEntityId> : RService<TEntity, TEntityId>, IRUSe
     public virtual async Task<TEntity[]> UpdateRangeAsync<TRequest>(IEnumerable<TRequest> r, CancellationToken cancellationToken = default) where TRequest : UpdateRequest<TEntity, TEntityId> {
         if (r.Any()) {
             if (r.Any(x => x is IValidatable)) {
-                var c = r.OfType<IValidatable>();
-                await ValidateAsync(c, cancellationToken).ConfigureAwait(false);
+                await ValidateAsync(r.OfType<IValidatable>(), cancellationToken).ConfigureAwait(false);
             }
 
             var ids = r.Select(x => x.Id);
 
             // The same one-page fetch as the response overload is used here: offset 0 and page
             // size equal to the request count, keyed by Id.
-            var a = (await GetFilteredAsync(x => ids.Contains(x.Id), 0, r.Count(), cancellationToken).ConfigureAwait(false)).ToDictionary(x => x.Id);
+            var entities = (await GetFilteredAsync(x => ids.Contains(x.Id), 0, r.Count(), cancellationToken).ConfigureAwait(false)).ToDictionary(x => x.Id);
             foreach (var x in r) {
-                x.Update(a[x.Id]);
+                x.Update(entities[x.Id]);
             }
-            await UpdateRangeAsync(a.Values, cancellationToken).ConfigureAwait(false);
+            await UpdateRangeAsync(entities.Values, cancellationToken).ConfigureAwait(false);
 
             // The returned records are the same instances that the requests modified. Their order
             // follows the dictionary, not the requests.
-            return [.. a.Values];
+            return [.. entities.Values];
         }
 
         return [];
