@@ -58,8 +58,7 @@ public abstract class BaseQueryWithDate<TEntity, TEntityId>
         if (string.IsNullOrWhiteSpace(Sort))
             return orderedQuery ?? queryable.OrderBy(x => x.CreatedAt);
 
-        var columns = Sort.Split(',');
-        foreach (var x in columns)
+        foreach (var x in Sort.Split(','))
         {
             var desc = x.StartsWith("-");
             // Removes every "-", not only the leading one, and keeps any surrounding spaces, so "

@@ -92,8 +92,7 @@ namespace Melrinix.X.Common.Core.DTOs.Queries
             // Get properties of the original entity type
             var properties = typeof(TEntity)
                 .GetProperties()
-                .ToDictionary(x => x.Name.ToLowerInvariant(), x => x)
-                ?? throw new InvalidOperationException("No properties found for sorting");
+                .ToDictionary(x => x.Name.ToLowerInvariant(), x => x);
 
             // A type with no public properties cannot be sorted by Sort; the InitialSort ordering is
             // returned, else the plain queryable only if it is already ordered.
@@ -118,7 +117,7 @@ namespace Melrinix.X.Common.Core.DTOs.Queries
                 var desc = order.StartsWith('-');
                 // Every "-" is stripped, not only a leading one, so "a-b" is looked up as "ab".
                 // Matching is case-insensitive because both sides are lowered.
-                var property = order.Replace("-", "")?.ToLowerInvariant();
+                var property = order.Replace("-", "").ToLowerInvariant();
 
                 // Check if the property exists in the entity
                 if (!string.IsNullOrWhiteSpace(property))
